@@ -8,10 +8,11 @@ namespace SyriNex.Tests
 {
     public class RakeAndScaleTests
     {
-        // Rows 0..99 gray 20, rows 100..199 gray 200: a dark-to-light step between rows 99 and 100.
+        // Rows 0..99 gray 20, rows 100..199 gray 200: a dark-to-light step between rows 99 and 100
+        // (201 columns: the colour bitmap's rows are padded).
         private static HObject StepImage()
         {
-            return OBTENEXVision.ConvertGrabImage(TestImages.Draw(200, 200, (20, 0, 0, 199, 99), (200, 0, 100, 199, 199)));
+            return OBTENEXVision.ConvertGrabImage(TestImages.Draw(201, 200, (20, 0, 0, 200, 99), (200, 0, 100, 200, 199)));
         }
 
         [Fact]
@@ -36,15 +37,16 @@ namespace SyriNex.Tests
             HObject regions;
             HTuple rows, cols, count;
             Vision3D_2DAlgo.rake(StepImage(), out regions, 5, 60, 10, 1, 20, "positive", "first", 100, 300, 100, 100, out rows, out cols);
-            Assert.Equal(new[] { 150.0, 100 }, cols.ToDoubles(), new Near());
+            Assert.Equal(new[] { 200.0, 150, 100 }, cols.ToDoubles(), new Near());   // 300 and 250 lie outside
             HOperatorSet.CountObj(regions, out count);
-            Assert.Equal(3, count.I);   // the line and 2 rectangles; no arrow, as the first rectangle was skipped
+            Assert.Equal(4, count.I);   // the line and 3 rectangles; no arrow, as the first rectangle was skipped
         }
 
         [Fact]
         public void ScaleImageRangeMapsMinMaxToFullRangeAndClips()
         {
-            HObject image = OBTENEXVision.ConvertGrabImage(TestImages.Draw(30, 10, (65, 10, 0, 19, 9), (255, 20, 0, 29, 9)));
+            // An 8-bit grab image, 30 columns (rows padded to 32 bytes): gray 0, 65 and 255 in thirds.
+            HObject image = OBTENEXVision.ConvertGrabImage(TestImages.Gray8(30, 10, c => (byte)(c < 10 ? 0 : c < 20 ? 65 : 255)));
             HObject scaled;
             HTuple gray;
             Vision3D_2DAlgo.scale_image_range(image, out scaled, 50, 80);

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Drawing.Imaging;
 using System.Linq;
+using System.Runtime.InteropServices;
 using HalconDotNet;
 
 namespace SyriNex.Tests
@@ -19,6 +21,17 @@ namespace SyriNex.Tests
                     using (var brush = new SolidBrush(Color.FromArgb(b.gray, b.gray, b.gray)))
                         g.FillRectangle(brush, b.left, b.top, b.right - b.left + 1, b.bottom - b.top + 1);
             }
+            return bmp;
+        }
+
+        // An 8-bit indexed bitmap (as a camera grabs it) whose pixel values are grayOfColumn(column).
+        public static Bitmap Gray8(int width, int height, Func<int, byte> grayOfColumn)
+        {
+            var bmp = new Bitmap(width, height, PixelFormat.Format8bppIndexed);
+            BitmapData data = bmp.LockBits(new Rectangle(0, 0, width, height), ImageLockMode.WriteOnly, PixelFormat.Format8bppIndexed);
+            byte[] line = Enumerable.Range(0, width).Select(grayOfColumn).ToArray();
+            for (int y = 0; y < height; y++) Marshal.Copy(line, 0, data.Scan0 + y * data.Stride, width);
+            bmp.UnlockBits(data);
             return bmp;
         }
 
