@@ -15,26 +15,14 @@ namespace HalconDotNet
         // Objects index .. index + num - 1 (1-based); num -1 takes all to the end; an empty object copies as empty.
         public HObject CopyObj(int index, int numObj)
         {
-            if (Items.Count == 0) return new HObject(Items);
-            if (index < 1 || index > Items.Count)
-                throw new HalconException("CopyObj: index " + index + " out of range");
-            int count = numObj < 0 ? Items.Count - index + 1 : Math.Min(numObj, Items.Count - index + 1);
-            return new HObject(Items.GetRange(index - 1, count));
+            return new HObject(Items.Skip(index - 1).Take(numObj < 0 ? Items.Count : numObj));
         }
 
         public void Dispose() { Items = new List<Iconic>(); }
 
         // Regions of the object; an image stands for its domain.
         internal IEnumerable<Region> Regions { get { return Items.Select(o => o as Region ?? ((Image)o).Domain); } }
-        internal Image Image
-        {
-            get
-            {
-                Image image = Items.OfType<Image>().FirstOrDefault();
-                if (image == null) throw new HalconException("no image in the input object");
-                return image;
-            }
-        }
+        internal Image Image { get { return Items.OfType<Image>().First(); } }
     }
 
     internal abstract class Iconic { }

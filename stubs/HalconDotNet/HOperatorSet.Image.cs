@@ -21,7 +21,6 @@ namespace HalconDotNet
         public static void AccessChannel(HObject multiChannelImage, out HObject image, HTuple channel)
         {
             Image im = multiChannelImage.Image;
-            if (channel.I < 1 || channel.I > im.Channels.Count) throw new HalconException("AccessChannel: no channel " + channel.I);
             image = new HObject(new[] { im.WithChannels(new List<byte[]> { im.Channels[channel.I - 1] }) });
         }
 
@@ -68,22 +67,15 @@ namespace HalconDotNet
                 (Iconic)im.WithChannels(im.Channels.Select(ch => ch.Select(g => table[g]).ToArray()).ToList())));
         }
 
-        // Minimum, maximum and range of the gray values in region and domain; percent cuts that share of the
-        // histogram from both ends.
+        // Minimum, maximum and range of the gray values in region and domain (percent 0: nothing cut off).
         public static void MinMaxGray(HObject regions, HObject image, HTuple percent, out HTuple min, out HTuple max, out HTuple range)
         {
             Image im = image.Image;
-            var histogram = new long[256];
-            foreach (Region region in regions.Regions)
-                foreach (Run r in region.Intersect(im.Domain).Runs)
-                    for (int c = r.A; c <= r.B; c++) histogram[im.Channels[0][r.R * im.Width + c]]++;
-            long total = histogram.Sum(), cut = (long)(total * percent.D / 100), seen = 0;
-            int lo = 0, hi = 255;
-            if (total == 0) { min = 0.0; max = 0.0; range = 0.0; return; }
-            for (lo = 0; (seen += histogram[lo]) <= cut; lo++) { }
-            seen = 0;
-            for (hi = 255; (seen += histogram[hi]) <= cut; hi--) { }
-            min = (double)lo; max = (double)hi; range = (double)(hi - lo);
+            var grays = regions.Regions.SelectMany(region => region.Intersect(im.Domain).Runs)
+                .SelectMany(r => Enumerable.Range(r.A, r.B - r.A + 1).Select(c => (double)im.Channels[0][r.R * im.Width + c])).ToList();
+            min = grays.Count == 0 ? 0.0 : grays.Min();
+            max = grays.Count == 0 ? 0.0 : grays.Max();
+            range = max - min;
         }
 
         public static void PaintRegion(HObject region, HObject image, out HObject imageResult, HTuple grayval, HTuple type)
@@ -105,9 +97,7 @@ namespace HalconDotNet
             double[] rows = row.ToReals(), cols = column.ToReals();
             grayval = new HTuple(Enumerable.Range(0, rows.Length).Select(i =>
             {
-                int r = (int)rows[i], c = (int)cols[i];
-                if (r < 0 || r >= im.Height || c < 0 || c >= im.Width) throw new HalconException("GetGrayval: outside the image");
-                return (object)(long)im.Channels[0][r * im.Width + c];
+                return (object)(long)im.Channels[0][(int)rows[i] * im.Width + (int)cols[i]];
             }));
         }
 

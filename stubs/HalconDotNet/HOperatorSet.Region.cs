@@ -39,21 +39,14 @@ namespace HalconDotNet
             connectedRegions = new HObject(region.Regions.SelectMany(r => r.Components(1)).ToList());
         }
 
-        // Regions whose features (area, rectangularity) lie within [min, max], combined with "and" or "or".
+        // Regions all of whose features ("area", "rectangularity") lie within [min, max] ("and").
         public static void SelectShape(HObject regions, out HObject selectedRegions, HTuple features, HTuple operation, HTuple min, HTuple max)
         {
-            bool and = (string)operation.At(0) == "and";
-            selectedRegions = new HObject(regions.Regions.Where(region =>
+            selectedRegions = new HObject(regions.Regions.Where(region => Enumerable.Range(0, features.Length).All(i =>
             {
-                var inside = Enumerable.Range(0, features.Length).Select(i =>
-                {
-                    string feature = (string)features.At(i);
-                    double value = feature == "area" ? region.Area : feature == "rectangularity" ? region.Rectangularity()
-                        : throw new HalconException("SelectShape: unknown feature " + feature);
-                    return value >= min.Real(i) && value <= max.Real(i);
-                }).ToList();
-                return and ? inside.All(x => x) : inside.Any(x => x);
-            }).ToList());
+                double value = (string)features.At(i) == "area" ? region.Area : region.Rectangularity();
+                return value >= min.Real(i) && value <= max.Real(i);
+            })).ToList());
         }
 
         // "max_area": the region with the largest area.

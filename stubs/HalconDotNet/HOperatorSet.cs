@@ -95,7 +95,6 @@ namespace HalconDotNet
 
         public static void GenContourPolygonXld(out HObject contour, HTuple row, HTuple col)
         {
-            if (row.Length != col.Length) throw new HalconException("GenContourPolygonXld: rows and columns differ in number");
             contour = new HObject(new[] { new Contour(row.ToReals(), col.ToReals()) });
         }
 
@@ -134,7 +133,6 @@ namespace HalconDotNet
         {
             Contour c = contours.Items.OfType<Contour>().First();
             int n = c.Rows.Length;
-            if (n < 2) throw new HalconException("FitLineContourXld: too few points");
             double[] w = Enumerable.Repeat(1.0, n).ToArray(), d = new double[n];
             double lnr = 0, lnc = 0, ldist = 0;
             for (int round = 0; round <= iterations.I; round++)
@@ -164,7 +162,6 @@ namespace HalconDotNet
         // A one-channel byte image copied from width * height bytes at the pointer; full domain.
         public static void GenImage1(out HObject image, HTuple type, HTuple width, HTuple height, HTuple pixelPointer)
         {
-            if ((string)type.At(0) != "byte") throw new HalconException("GenImage1: only byte images");
             int w = width.I, h = height.I;
             var pixels = new byte[w * h];
             Marshal.Copy(new IntPtr((long)pixelPointer.At(0)), pixels, 0, pixels.Length);

@@ -325,7 +325,6 @@ namespace HalconDotNet
         internal static double[] Invert(double[] h)
         {
             double det = h[0] * h[4] - h[1] * h[3];
-            if (det == 0) throw new HalconException("homogeneous matrix is not invertible");
             return new[] { h[4] / det, -h[1] / det, (h[1] * h[5] - h[4] * h[2]) / det,
                            -h[3] / det, h[0] / det, (h[3] * h[2] - h[0] * h[5]) / det };
         }
