@@ -773,9 +773,12 @@ namespace SyriNex
                     HOperatorSet.AreaCenter(ho_RegionUnion, out hv_AreaUnion, out hv_RowUnion, out hv_ColumnUnion);
                     ho_SortedRegions.Dispose();
                     HOperatorSet.SortRegion(ho_SelectedRegions, out ho_SortedRegions, "character", "true", "row");
-                    ho_ObjectSelected.Dispose();
-                    HOperatorSet.SelectObj(ho_SortedRegions, out ho_ObjectSelected, 1);
-                    HOperatorSet.AreaCenter(ho_ObjectSelected, out hv_AreaFirst, out hv_RowFirst, out hv_ColumnFirst);
+                    if ((int)(new HTuple(hv_AreaUnion.TupleGreater(0))) != 0)
+                    {
+                        ho_ObjectSelected.Dispose();
+                        HOperatorSet.SelectObj(ho_SortedRegions, out ho_ObjectSelected, 1);
+                        HOperatorSet.AreaCenter(ho_ObjectSelected, out hv_AreaFirst, out hv_RowFirst, out hv_ColumnFirst);
+                    }
 
                     //用边缘直线摆正产品
                     if ((int)(new HTuple(((hv_ColumnUnion - 100)).TupleGreaterEqual(hv_ColumnFirst))) != 0)
@@ -874,7 +877,7 @@ namespace SyriNex
                             ho_WingIntersection.Dispose();
                             HOperatorSet.Intersection(ho_WingUnion, ho_RegionWingArea, out ho_WingIntersection);
                             ho_WingOutside.Dispose();
-                            HOperatorSet.Difference(ho_WingIntersection, ho_WingIntersection, out ho_WingOutside);
+                            HOperatorSet.Difference(ho_WingUnion, ho_WingIntersection, out ho_WingOutside);
                             HOperatorSet.AreaCenter(ho_WingOutside, out hv_OutsideArea, out hv_OutsideRow, out hv_OutsideCol);
                             if ((int)(new HTuple(hv_OutsideArea.TupleGreater(1000))) != 0)
                             {
@@ -1048,30 +1051,33 @@ namespace SyriNex
                     ho_RightCross.Dispose();
                     HOperatorSet.GenCrossContourXld(out ho_RightCross, hv_RightRows, hv_RightCols, 30, hv_LinePhi);
 
-                    LYPoint[0] = Convert.ToInt32(hv_LeftCols[0].D);
-                    LYPoint[1] = Convert.ToInt32(hv_LeftCols[1].D);
-                    LYPoint[2] = Convert.ToInt32(hv_LeftCols[2].D);
-                    LYPoint[3] = Convert.ToInt32(hv_LeftCols[3].D);
-                    LXPoint[0] = Convert.ToInt32(hv_LeftRows[0].D);
-                    LXPoint[1] = Convert.ToInt32(hv_LeftRows[1].D);
-                    LXPoint[2] = Convert.ToInt32(hv_LeftRows[2].D);
-                    LXPoint[3] = Convert.ToInt32(hv_LeftRows[3].D);
-                    RYPoint[0] = Convert.ToInt32(hv_RightCols[0].D);
-                    RYPoint[1] = Convert.ToInt32(hv_RightCols[1].D);
-                    RYPoint[2] = Convert.ToInt32(hv_RightCols[2].D);
-                    RYPoint[3] = Convert.ToInt32(hv_RightCols[3].D);
-                    RXPoint[0] = Convert.ToInt32(hv_RightRows[0].D);
-                    RXPoint[1] = Convert.ToInt32(hv_RightRows[1].D);
-                    RXPoint[2] = Convert.ToInt32(hv_RightRows[2].D);
-                    RXPoint[3] = Convert.ToInt32(hv_RightRows[3].D);
-                    MYPoint[0] = Convert.ToInt32(hv_MiddleCols[0].D);
-                    MYPoint[1] = Convert.ToInt32(hv_MiddleCols[1].D);
-                    MYPoint[2] = Convert.ToInt32(hv_MiddleCols[2].D);
-                    MYPoint[3] = Convert.ToInt32(hv_MiddleCols[3].D);
-                    MXPoint[0] = Convert.ToInt32(hv_MiddleRows[0].D);
-                    MXPoint[1] = Convert.ToInt32(hv_MiddleRows[1].D);
-                    MXPoint[2] = Convert.ToInt32(hv_MiddleRows[2].D);
-                    MXPoint[3] = Convert.ToInt32(hv_MiddleRows[3].D);
+                    if ((int)(new HTuple((new HTuple(hv_LeftCols.TupleLength())).TupleGreater(0))) != 0)
+                    {
+                        LYPoint[0] = Convert.ToInt32(hv_LeftCols[0].D);
+                        LYPoint[1] = Convert.ToInt32(hv_LeftCols[1].D);
+                        LYPoint[2] = Convert.ToInt32(hv_LeftCols[2].D);
+                        LYPoint[3] = Convert.ToInt32(hv_LeftCols[3].D);
+                        LXPoint[0] = Convert.ToInt32(hv_LeftRows[0].D);
+                        LXPoint[1] = Convert.ToInt32(hv_LeftRows[1].D);
+                        LXPoint[2] = Convert.ToInt32(hv_LeftRows[2].D);
+                        LXPoint[3] = Convert.ToInt32(hv_LeftRows[3].D);
+                        RYPoint[0] = Convert.ToInt32(hv_RightCols[0].D);
+                        RYPoint[1] = Convert.ToInt32(hv_RightCols[1].D);
+                        RYPoint[2] = Convert.ToInt32(hv_RightCols[2].D);
+                        RYPoint[3] = Convert.ToInt32(hv_RightCols[3].D);
+                        RXPoint[0] = Convert.ToInt32(hv_RightRows[0].D);
+                        RXPoint[1] = Convert.ToInt32(hv_RightRows[1].D);
+                        RXPoint[2] = Convert.ToInt32(hv_RightRows[2].D);
+                        RXPoint[3] = Convert.ToInt32(hv_RightRows[3].D);
+                        MYPoint[0] = Convert.ToInt32(hv_MiddleCols[0].D);
+                        MYPoint[1] = Convert.ToInt32(hv_MiddleCols[1].D);
+                        MYPoint[2] = Convert.ToInt32(hv_MiddleCols[2].D);
+                        MYPoint[3] = Convert.ToInt32(hv_MiddleCols[3].D);
+                        MXPoint[0] = Convert.ToInt32(hv_MiddleRows[0].D);
+                        MXPoint[1] = Convert.ToInt32(hv_MiddleRows[1].D);
+                        MXPoint[2] = Convert.ToInt32(hv_MiddleRows[2].D);
+                        MXPoint[3] = Convert.ToInt32(hv_MiddleRows[3].D);
+                    }
                 }
                 else
                 {

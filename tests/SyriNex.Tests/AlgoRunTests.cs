@@ -8,9 +8,10 @@ namespace SyriNex.Tests
     public class AlgoRunTests
     {
         // The part of jobs.md: plate gray 40, center piece gray 100, wings gray 200, 40 px from the center piece.
-        public static Bitmap Part(int leftWingRight = 369, int rightWingLeft = 930, bool rightWing = true)
+        public static Bitmap Part(int leftWingRight = 369, int rightWingLeft = 930, bool leftWing = true, bool rightWing = true)
         {
-            var boxes = new[] { (40, 200, 100, 1099, 899), (100, 410, 100, 889, 899), (200, 200, 400, leftWingRight, 599) }.ToList();
+            var boxes = new[] { (40, 200, 100, 1099, 899), (100, 410, 100, 889, 899) }.ToList();
+            if (leftWing) boxes.Add((200, 200, 400, leftWingRight, 599));
             if (rightWing) boxes.Add((200, rightWingLeft, 400, 1099, 599));
             return TestImages.Draw(1200, 1000, boxes.ToArray());
         }
@@ -69,16 +70,19 @@ namespace SyriNex.Tests
             Assert.Equal("翼片尺寸不良NG", r.NGMsg);
         }
 
-        [Fact]
-        public void OneWingIsNGAndEndsInTheErrorPath()
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void MissingWingsAreNGWithoutPoints(bool leftWing)
         {
-            Result r = Run(Part(rightWing: false));
-            // One bright piece reads as a turned part ("缺少两个翼片"); either way NG, and the corners that
-            // were never measured end in HALCON's error path.
+            Result r = Run(Part(leftWing: leftWing, rightWing: false));
+            // One bright piece reads as a turned part; none leaves the part levelled by its top edge. Both are NG,
+            // and the corners that were never measured stay 0.
+            Assert.True(r.Returned, r.ErrStr);
+            Assert.False(r.NoFindProduct);
             Assert.False(r.IsOK);
-            Assert.NotEmpty(r.NGMsg);
-            Assert.False(r.Returned);
-            Assert.Contains("HalconException", r.ErrStr);
+            Assert.Equal("缺少两个翼片", r.NGMsg);
+            Assert.All(r.LX.Concat(r.LY).Concat(r.RX).Concat(r.RY).Concat(r.MX).Concat(r.MY), v => Assert.Equal(0, v));
         }
 
         [Fact]
