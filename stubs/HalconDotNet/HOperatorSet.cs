@@ -37,11 +37,7 @@ namespace HalconDotNet
         }
         public static void SelectObj(HObject objects, out HObject objectSelected, HTuple index)
         {
-            objectSelected = new HObject(index.ToReals().Select(i =>
-            {
-                if (i < 1 || i > objects.Items.Count) throw new HalconException("SelectObj: index " + i + " out of range");
-                return objects.Items[(int)i - 1];
-            }));
+            objectSelected = new HObject(new[] { objects.Items[index.I - 1] });
         }
         public static void CountObj(HObject objects, out HTuple number) { number = objects.Items.Count; }
 
